@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using Smart3dStyles.Control;
+
+namespace PropertyCardV2
+{
+    /// <summary>
+    /// MaterialTreeView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MaterialTreeView : Smart3dWindow
+    {
+
+        /// <summary>
+        /// Window whose content comes from the XAML.
+        /// </summary>
+        public MaterialTreeView()
+        {
+            InitializeComponent();
+        }
+    }
+}
