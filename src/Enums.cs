@@ -22,4 +22,21 @@ namespace PropertyCardV2
         KG = 3,
         GBP = 4,
     }
+
+    /// <summary>
+    /// 属性类型，即 PROPINFO.TID
+    /// </summary>
+    public enum TypeID_Value
+    {
+        文本 = 1,
+        材料 = 2,
+        图号 = 3,
+        日期 = 4,
+        质量 = 5,
+        密度 = 6,
+        体积 = 7,
+        表面积 = 8,
+        包络尺寸 = 9,
+        零件号 = 10,
+    }
 }

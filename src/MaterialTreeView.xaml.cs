@@ -18,5 +18,10 @@ namespace PropertyCardV2
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// 选中结点时执行 SelectedItemChangedCommand
+        /// </summary>
+        private void TreeMaterial_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e) { ((MaterialTreeViewModel)DataContext).SelectedItemChangedCommand.Execute(e.NewValue); }
     }
 }

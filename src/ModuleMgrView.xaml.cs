@@ -19,6 +19,16 @@ namespace PropertyCardV2
         {
              InitializeComponent();
         }
+
+        /// <summary>
+        /// 单元格编辑结束时以该行执行 CellEditEndingCommand
+        /// </summary>
+        private void GridCfg_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e) { ((ModuleMgrViewModel)DataContext).CellEditEndingCommand.Execute(e.Row.Item); }
+
+        /// <summary>
+        /// 窗口关闭时执行 CloseCommand
+        /// </summary>
+        private void Window_Closed(object sender, System.EventArgs e) { ((ModuleMgrViewModel)DataContext).CloseCommand.Execute(null); }
      
     }
 }

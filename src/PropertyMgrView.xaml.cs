@@ -19,5 +19,15 @@ namespace PropertyCardV2
              InitializeComponent();
         }
 
+        /// <summary>
+        /// 单元格编辑结束时以该行执行 CellEditEndingCommand
+        /// </summary>
+        private void GridProp_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e) { ((PropertyMgrViewModel)DataContext).CellEditEndingCommand.Execute(e.Row.Item); }
+
+        /// <summary>
+        /// 窗口关闭时执行 CloseCommand
+        /// </summary>
+        private void Window_Closed(object sender, System.EventArgs e) { ((PropertyMgrViewModel)DataContext).CloseCommand.Execute(null); }
+
     }
 }

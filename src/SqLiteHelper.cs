@@ -14,7 +14,7 @@ namespace PropertyCardV2
         {
             // The database file is looked for in the application folder, not the working
             // directory.
-            get{return string.Format("Data Source={0};Version=3;", AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "property.db;Password=DB_PASSWORD");}
+            get{return string.Format("Data Source={0};Version=3;", AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "property.db");}
         }
 
         #region 数据库查询操作
