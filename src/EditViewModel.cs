@@ -215,9 +215,11 @@ namespace PropertyCardV2
                     if (IsShowNum)
                     {
                         // Turning the flag off first makes NumDel strip the numbers instead of
-                        // renumbering, so numbers are never saved.
+                        // renumbering, so numbers are never saved; it is turned back on because
+                        // the text keeps its numbers if the save fails.
                         IsShowNum = false;
                         lst = NumDel(Regex.Split(newStr, "\r\n")).ToList();
+                        IsShowNum = true;
                     }
                     else
                     {

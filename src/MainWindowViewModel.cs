@@ -34,10 +34,10 @@ namespace PropertyCardV2
             // This must run before _swApp is read below. If it fails, _swApp stays null.
             CheckLink();
 
-            // This runs only on first use: the recent-materials file is missing but the shipped
-            // material library exists. It seeds the file and adds the library folder to the
-            // material database search paths once.
-            if (!File.Exists(_xmlpath2) && File.Exists(_sldmat_path))
+            // This runs only on first use with SolidWorks linked: the recent-materials file is
+            // missing but the shipped material library exists. It seeds the file and adds the
+            // library folder to the material database search paths once.
+            if (_swApp != null && !File.Exists(_xmlpath2) && File.Exists(_sldmat_path))
             {
                 this.CreateXml();
                 string paths = _swApp.GetUserPreferenceStringValue(FileLocationsMaterialDatabases);
@@ -247,14 +247,14 @@ namespace PropertyCardV2
             //查询数据库
             string sql = @"select CID,CName from PROPCFG order by OrderID";
             System.Data.DataTable dt = SqLiteHelper.GetDataTable(sql);
-            foreach (System.Data.DataRow row in dt.Rows)
-            {
-                ConfigSource.Add(new ComboBoxSource() { ID = Int32.Parse(row[0].ToString()), Value = row[1].ToString() });
-            }
             if (dt == null || dt.Rows.Count == 0)
             {
                 _coordinator.MsgErrorBoxAsync(this, "读取配置列表失败");
                 return;
+            }
+            foreach (System.Data.DataRow row in dt.Rows)
+            {
+                ConfigSource.Add(new ComboBoxSource() { ID = Int32.Parse(row[0].ToString()), Value = row[1].ToString() });
             }
             //配置数量大于4说明用户上次用的是自定义配置,需容错
             if (SelectedValue > 4)
@@ -844,7 +844,7 @@ namespace PropertyCardV2
                         IsCustom = false,
                         IsCfg = true,
                         TypeID = (int)TypeID_Value.文本,
-                        BgColor = "#d2f3f3"
+                        BgColor = "#fff7c8"
                     });
                 }
             }
@@ -1061,10 +1061,11 @@ namespace PropertyCardV2
             this._nodePath = MaterialTreeViewModel._selNode.Path;
             this._classification = string.IsNullOrWhiteSpace(MaterialTreeViewModel._selNode.Classification) ? string.Empty : MaterialTreeViewModel._selNode.Classification;
             string density = MaterialTreeViewModel._selNode.Density;
-            // The density row gets the picked density with a "kg/m³" suffix. First throws when the
-            // template has no density, volume or mass row.
-            this.AllControlsSource.Where(x => x.TypeID == ((int)TypeID_Value.密度)).First().ShowValue = density + "kg/m³";
-            if (string.IsNullOrWhiteSpace(this.AllControlsSource.Where(x => x.TypeID == ((int)TypeID_Value.体积)).First().ShowValue))
+            // The density row gets the picked density with a "kg/m³" suffix. A template without a
+            // density, volume or mass row skips that row.
+            ControlsCollection densityControl = this.AllControlsSource.Where(x => x.TypeID == ((int)TypeID_Value.密度)).FirstOrDefault();
+            if (densityControl != null) densityControl.ShowValue = density + "kg/m³";
+            if (string.IsNullOrWhiteSpace(this.AllControlsSource.Where(x => x.TypeID == ((int)TypeID_Value.体积)).FirstOrDefault()?.ShowValue))
             {
                 return;
             }
@@ -1074,7 +1075,8 @@ namespace PropertyCardV2
             displayValue = displayValue.Contains("m³") ? displayValue.Substring(0, displayValue.LastIndexOf("m³")) : displayValue;
             double.TryParse(density, out double densityValue);
             double.TryParse(displayValue, out double volumeValue);
-            AllControlsSource.Where(x => x.TypeID == ((int)TypeID_Value.质量)).First().ShowValue = (densityValue * volumeValue) + "kg";
+            ControlsCollection massControl = AllControlsSource.Where(x => x.TypeID == ((int)TypeID_Value.质量)).FirstOrDefault();
+            if (massControl != null) massControl.ShowValue = (densityValue * volumeValue) + "kg";
         }
 
         public ICommand ModuleMgrCommand
@@ -1190,7 +1192,8 @@ namespace PropertyCardV2
             {
                 return new DelegateManager((obj) =>
                 {
-                    CheckLink();
+                    if (!CheckLink())
+                        return;
                     MaterialTreeView newWindow = new MaterialTreeView();
                     MaterialTreeViewModel viewModel = new MaterialTreeViewModel(_swApp);
                     // GetSelectedNode reads the static selection that the tree window sets before

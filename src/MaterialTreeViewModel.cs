@@ -66,12 +66,14 @@ namespace PropertyCardV2
             if (nonexists.Count > 0)
             {
                 //删除用户配置中不存在的文件夹
-                string newdirs = s + ";";
+                // Each entry is matched with the separators on both sides, so an empty entry only
+                // collapses a doubled ";;" and a folder never cuts into a longer entry.
+                string newdirs = ";" + s + ";";
                 foreach (string p in nonexists)
                 {
-                    newdirs = newdirs.Replace(p + ";", "");
+                    newdirs = newdirs.Replace(";" + p + ";", ";");
                 }
-                newdirs = newdirs.TrimEnd(';');
+                newdirs = newdirs.Trim(';');
                 // The material-database setting is rewritten without folders that no longer exist,
                 // so later loads see only valid paths.
                 bool flag = _swApp.SetUserPreferenceStringValue((int)swUserPreferenceStringValue_e.swMaterialPropertyDatabase, newdirs);
@@ -349,8 +351,8 @@ namespace PropertyCardV2
                             return;
                         }
                         var result = await _coordinator.MsgYesNoBoxAsync(this, "是否删除材料库,库中相关的常用材质也将一起删除?");
-                        // Only Canceled stops the delete; any other dialog result goes ahead.
-                        if (result == MahApps.Metro.Controls.Dialogs.MessageDialogResult.Canceled) return;
+                        // Only Affirmative goes ahead; No or closing the dialog stops the delete.
+                        if (result != MahApps.Metro.Controls.Dialogs.MessageDialogResult.Affirmative) return;
                         //仅剩一个注册路径删除
                         if (Directory.GetFiles(Path.GetDirectoryName(tree.Path)).Where(f => Path.GetExtension(f).ToLower().Equals(".sldmat")).Count()==1)
                         {
@@ -384,16 +386,16 @@ namespace PropertyCardV2
                         if (tree.Leaf)
                         {
                             DeleteNode(xdoc_material, "material", "name", tree.Name);
-                            DeleteNode(xdoc_first, "node", "name", tree.Name);
+                            xdoc_first.Descendants("node").Where(x => x.Attribute("name").Value.Equals(tree.Name) && x.Attribute("path").Value.Equals(tree.Path)).Remove();
                             // Finds the library node by file path, then the category that holds
                             // this leaf; SingleOrDefault throws if two library nodes share a path
                             // and gives null if none is found.
                             CmbMaterial.Where(x => !string.IsNullOrEmpty(x.Path) && x.Path.Equals(tree.Path)).
                                 SingleOrDefault().Children.Where(x => x.Children.Contains(tree))
                                 .SingleOrDefault().Children.Remove(tree);
-                            // Favourites are matched by name alone, so a favourite with the same
-                            // name from another library can be removed instead.
-                            CmbMaterial[0].Children.Remove(CmbMaterial[0].Children.Where(x=>x.Name.Equals(tree.Name)).FirstOrDefault());
+                            // Favourites are matched by name and library file, so a favourite with
+                            // the same name from another library stays.
+                            CmbMaterial[0].Children.Remove(CmbMaterial[0].Children.Where(x=>x.Name.Equals(tree.Name) && x.Path.Equals(tree.Path)).FirstOrDefault());
                             ClearSelection();
                         }
                         else

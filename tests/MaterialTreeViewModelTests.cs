@@ -77,7 +77,8 @@ namespace PropertyCardV2.Tests
         {
             WriteFavourites(Favourite("钢", "常用材质", _library), Favourite("旧材料", "常用材质", Path.Combine(_folder, "gone.sldmat")));
             string missing = Path.Combine(_folder, "missing");
-            _swApp.SetUserPreferenceStringValue(MaterialDatabase, missing + ";" + _folder);
+            string empty = Directory.CreateDirectory(Path.Combine(_folder, "empty")).FullName;
+            _swApp.SetUserPreferenceStringValue(MaterialDatabase, missing + ";" + _folder + ";;" + empty);
 
             MaterialTreeViewModel vm = new MaterialTreeViewModel(_swApp);
 
@@ -91,7 +92,7 @@ namespace PropertyCardV2.Tests
             TreeSource leaf = library.Children[2].Children[1];
             Assert.Equal(new object[] { "RQTSi4Mo", "7550.000000", _library, "耐热铸铁", true }, new object[] { leaf.Name, leaf.Density, leaf.Path, leaf.Classification, leaf.Leaf });
             Assert.Equal(9, library.Children.SelectMany(n => n.Children).Count());
-            Assert.Equal(_folder, _swApp.GetUserPreferenceStringValue(MaterialDatabase));
+            Assert.Equal(_folder + ";" + empty, _swApp.GetUserPreferenceStringValue(MaterialDatabase));
         }
 
         [Fact]
@@ -134,6 +135,20 @@ namespace PropertyCardV2.Tests
             Assert.Equal(new[] { "不锈钢", "碳钢" }, vm.CmbMaterial[1].Children[0].Children.Select(n => n.Name));
             Assert.Equal(new[] { "3.6级", "RQTSi4" }, FavouriteNames());
             Assert.Equal(new[] { "3.6级", "RQTSi4" }, vm.CmbMaterial[0].Children.Select(n => n.Name));
+        }
+
+        [Fact]
+        public void Deleting_AMaterialKeepsTheSameNamedFavouriteOfAnotherLibrary()
+        {
+            string other = Path.Combine(Directory.CreateDirectory(Path.Combine(_folder, "other")).FullName, "其他.sldmat");
+            File.Copy(_library, other);
+            WriteFavourites(Favourite("钢", "常用材质", other), Favourite("3.6级", "性能等级", _library));
+            MaterialTreeViewModel vm = new MaterialTreeViewModel(_swApp);
+
+            vm.DeleteItemCommand.Execute(vm.CmbMaterial[1].Children[0].Children[0]);
+
+            Assert.Equal(new[] { "钢", "3.6级" }, FavouriteNames());
+            Assert.Equal(new[] { "钢", "3.6级" }, vm.CmbMaterial[0].Children.Select(n => n.Name));
         }
 
         [Fact]
