@@ -131,13 +131,13 @@ namespace PropertyCardV2
            {
                // Lines are written back by index, so TxtValue must split into the same lines the
                // TextBox shows; wrapped or differently broken text would shift the indexes.
-               _tempdata[firstline - 1] = up_text.TrimEnd(new char[0]);
+               _tempdata[firstline - 1] = up_text.TrimEnd();
            }
            else
            {
-               _tempdata[firstline + 1] = up_text.TrimEnd(new char[0]);
+               _tempdata[firstline + 1] = up_text.TrimEnd();
            }
-           _tempdata[firstline] = temp.TrimEnd(new char[0]);
+           _tempdata[firstline] = temp.TrimEnd();
             //合并数组
            TxtValue = Recombine(_tempdata);
 
@@ -200,7 +200,7 @@ namespace PropertyCardV2
                     // Stored values are comma separated, with full-width commas allowed; edges are
                     // trimmed so no empty first or last line appears, then each value goes on its
                     // own line.
-                    TxtValue = TxtValue.Replace("，", ",").Trim(new char[1] { ',' }).Replace(",", "\r\n");
+                    TxtValue = TxtValue.Replace("，", ",").Trim(',').Replace(",", "\r\n");
                 });
             }
         }
@@ -237,11 +237,11 @@ namespace PropertyCardV2
             	    {
                         // Commas inside a value would split it on the next load, so they are
                         // trimmed from the ends of each value.
-                        sb.Append(s.Replace("，", ",").Trim().Trim(new char[1]{','}) + ",");
+                        sb.Append(s.Replace("，", ",").Trim().Trim(',') + ",");
                     }
                     if (sb.Length > 0)
                         sb=sb.Remove(sb.Length-1,1);
-                    string _ValueEnum = sb.ToString().Replace("，", ",").Trim(new char[1] { ',' });
+                    string _ValueEnum = sb.ToString().Replace("，", ",").Trim(',');
                     // Single quotes are doubled because the value is placed inside a quoted SQL
                     // literal.
                     string  update=string.Format("update PROPINFO set ValueEnum='{0}' where PID={1}",_ValueEnum.Replace("'", "''"),_pid);

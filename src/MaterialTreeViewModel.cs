@@ -122,23 +122,23 @@ namespace PropertyCardV2
             {
                 // Favourites whose library file is gone are not shown and are removed from the
                 // favourites file so they do not come back.
-                if (File.Exists(node.Path.ToString()))
+                if (File.Exists(node.Path))
                 {
                     source.Children.Add(new TreeSource
                     {
-                        Name = node.Name.ToString(),
-                        Density = node.Density.ToString(),
-                        Path = node.Path.ToString(),
+                        Name = node.Name,
+                        Density = node.Density,
+                        Path = node.Path,
                         Root = false,
                         Leaf = true,
                         Picture = "../Resources/leaf.png",
-                        Classification = node.Classification.ToString(),
+                        Classification = node.Classification,
                         Children = null
                     });
                 }
                 else
                 {
-                    invalid_nodes.Add(node.Path.ToString());
+                    invalid_nodes.Add(node.Path);
                 }
             }
             if (invalid_nodes.Count > 0)

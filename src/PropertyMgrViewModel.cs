@@ -185,7 +185,7 @@ namespace PropertyCardV2
                     {
                         // Full-width commas are turned into ASCII commas and edge commas trimmed,
                         // so "a，b," is stored as "a,b". ValueEnum must not be null here.
-                        sql = string.Format("update PROPINFO set PName='{0}',IsCustom={1},IsCfg={2},DefaultValue='{3}',ValueEnum='{4}' where PID={5}", Escape(info.PName), info.IsCustom ? 1 : 0, info.IsCfg ? 1 : 0, Escape(info.DefaultValue), Escape(info.ValueEnum.Replace("，", ",").Trim(new char[] { ',' })), info.PID);
+                        sql = string.Format("update PROPINFO set PName='{0}',IsCustom={1},IsCfg={2},DefaultValue='{3}',ValueEnum='{4}' where PID={5}", Escape(info.PName), info.IsCustom ? 1 : 0, info.IsCfg ? 1 : 0, Escape(info.DefaultValue), Escape(info.ValueEnum.Replace("，", ",").Trim(',')), info.PID);
                     }
                     try
                     {
