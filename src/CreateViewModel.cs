@@ -48,11 +48,10 @@ namespace PropertyCardV2
             {
                 return false;
             }
-            int order = (int.Parse(dt.Rows[0][0].ToString()) + 1);
+            int order = int.Parse(dt.Rows[0][0].ToString()) + 1;
 
-            string name = string.Empty;
-            int id = 0;
-            name = CfgName;
+            string name = CfgName;
+            int id;
             // Without a source template, properties are copied from CID 1.
             if (propcfg == null)
             {

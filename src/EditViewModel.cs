@@ -89,8 +89,6 @@ namespace PropertyCardV2
         {
            int firstindex = txt.SelectionStart;
            int firstline = txt.GetLineIndexFromCharacterIndex(firstindex);
-           int start = txt.GetCharacterIndexFromLineIndex(firstline);
-           int length = txt.GetLineLength(firstline);
            if (isUp)
            {
                // The first line cannot move up and the last cannot move down; both are no-ops.
@@ -143,8 +141,8 @@ namespace PropertyCardV2
 
            // Read after TxtValue is assigned, so this relies on the binding having already pushed
            // the new text into the TextBox.
-           start = isUp? txt.GetCharacterIndexFromLineIndex(firstline - 1):txt.GetCharacterIndexFromLineIndex(firstline + 1);
-           length = isUp? txt.GetLineLength(firstline - 1):txt.GetLineLength(firstline + 1);
+           int start = isUp? txt.GetCharacterIndexFromLineIndex(firstline - 1):txt.GetCharacterIndexFromLineIndex(firstline + 1);
+           int length = isUp? txt.GetLineLength(firstline - 1):txt.GetLineLength(firstline + 1);
 
            txt.Select(start, length);//选中交换的那一行
            if (isUp)
@@ -211,7 +209,7 @@ namespace PropertyCardV2
                 return new DelegateManager(obj =>
                 {
                     string newStr = TxtValue.Trim();
-                    List<string> lst = new List<string>();
+                    List<string> lst;
                     if (IsShowNum)
                     {
                         // Turning the flag off first makes NumDel strip the numbers instead of

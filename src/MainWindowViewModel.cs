@@ -48,7 +48,7 @@ namespace PropertyCardV2
                 if (!(paths + ";").Contains(Path.GetDirectoryName(_sldmat_path) + ";"))
                 {
                     paths = paths + ";" + Path.GetDirectoryName(_sldmat_path);
-                    bool result = _swApp.SetUserPreferenceStringValue(FileLocationsMaterialDatabases, paths);
+                    _swApp.SetUserPreferenceStringValue(FileLocationsMaterialDatabases, paths);
                 }
             }
 
@@ -297,7 +297,7 @@ namespace PropertyCardV2
 
                     // An empty property gets a link to the SolidWorks mass value and is tinted as
                     // generated. A stored value is kept and tinted as read from the document.
-                    if ((controls.ShowValue == ""))
+                    if (controls.ShowValue == "")
                     {
                         controls.ShowValue = AttributeConfiguration(_doc2, controls);
                         controls.BgColor = "#d2f3f3";
@@ -312,21 +312,17 @@ namespace PropertyCardV2
                             // GetMassProperties gives mass in kg at index 5, volume in m³ at index
                             // 3 and area in m² at index 4. Each unit case scales from these, for
                             // example 0.5 kg times 1000 gives 500 g.
-                            string massValue1 = ScientificNotation((doc_parameter[5] * 1000 * 1000).ToString());
-                            controls.LblValue = "( 评估 : " + massValue1 + "mg)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[5] * 1000 * 1000).ToString()) + "mg)";
                             break;
                         case WeightUnit_e.KG:
-                            string massValue2 = ScientificNotation(doc_parameter[5].ToString());
-                            controls.LblValue = "( 评估 : " + massValue2 + "kg)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation(doc_parameter[5].ToString()) + "kg)";
                             break;
                         case WeightUnit_e.G:
-                            string massValue3 = ScientificNotation((doc_parameter[5] * 1000).ToString());
-                            controls.LblValue = "( 评估 : " + massValue3 + "g)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[5] * 1000).ToString()) + "g)";
                             break;
                         case WeightUnit_e.GBP:
                             // This converts kg to lb: 2 kg gives about 4.409 lb.
-                            string massValue4 = ScientificNotation((doc_parameter[5] * 2.2046226).ToString());
-                            controls.LblValue = "( 评估 : " + massValue4 + "lb)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[5] * 2.2046226).ToString()) + "lb)";
                             break;
                     }
                     break;
@@ -334,7 +330,7 @@ namespace PropertyCardV2
                     // Mass over volume gives kg/m³. For example, 7.9 kg over 0.001 m³ gives 7900.
                     double density = (doc_parameter[5] / doc_parameter[3]);
                     string symbol = "";
-                    if ((controls.ShowValue == ""))
+                    if (controls.ShowValue == "")
                     {
                         controls.ShowValue = AttributeConfiguration(_doc2, controls);
                         controls.BgColor = "#d2f3f3";
@@ -360,7 +356,7 @@ namespace PropertyCardV2
                     controls.LblValue = $"( 评估 : {valueString}{symbol})";
                     break;
                 case (int)TypeID_Value.体积:
-                    if ((string.IsNullOrEmpty(controls.ShowValue)))
+                    if (string.IsNullOrEmpty(controls.ShowValue))
                     {
                         controls.ShowValue = AttributeConfiguration(_doc2, controls);
                         controls.BgColor = "#d2f3f3";
@@ -372,31 +368,26 @@ namespace PropertyCardV2
                     switch (LengthUnit)
                     {
                         case LengthUnit_e.MM:
-                            string volumeValue1 = ScientificNotation((doc_parameter[3] * 1000 * 1000 * 1000).ToString());
-                            controls.LblValue = "( 评估 : " + volumeValue1 + "mm³)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[3] * 1000 * 1000 * 1000).ToString()) + "mm³)";
                             break;
                         case LengthUnit_e.M:
-                            string volumeValue2 = ScientificNotation(doc_parameter[3].ToString());
-                            controls.LblValue = "( 评估 : " + volumeValue2 + "m³)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation(doc_parameter[3].ToString()) + "m³)";
                             break;
                         case LengthUnit_e.CM:
-                            string volumeValue3 = ScientificNotation((doc_parameter[3] * 1000 * 1000).ToString());
-                            controls.LblValue = "( 评估 : " + volumeValue3 + "cm³)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[3] * 1000 * 1000).ToString()) + "cm³)";
                             break;
                         case LengthUnit_e.IC:
                             // This converts m³ to in³: 0.001 m³ gives about 61.02 in³.
-                            string volumeValue4 = ScientificNotation((doc_parameter[3] * 61023.844).ToString());
-                            controls.LblValue = "( 评估 : " + volumeValue4 + "in³)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[3] * 61023.844).ToString()) + "in³)";
                             break;
                         case LengthUnit_e.MR:
                             // 1 m³ is 10^18 μm³, so even small parts show in scientific notation.
-                            string volumeValue5 = ScientificNotation((doc_parameter[3] * 1000 * 1000 * 1000 * 1000 * 1000 * 1000).ToString());
-                            controls.LblValue = "( 评估 : " + volumeValue5 + "μm³)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[3] * 1000 * 1000 * 1000 * 1000 * 1000 * 1000).ToString()) + "μm³)";
                             break;
                     }
                     break;
                 case (int)TypeID_Value.表面积:
-                    if ((controls.ShowValue == ""))
+                    if (controls.ShowValue == "")
                     {
                         controls.ShowValue = AttributeConfiguration(_doc2, controls);
                         controls.BgColor = "#d2f3f3";
@@ -408,25 +399,20 @@ namespace PropertyCardV2
                     switch (LengthUnit)
                     {
                         case LengthUnit_e.MM:
-                            string areaValue1 = ScientificNotation((doc_parameter[4] * 1000 * 1000).ToString());
-                            controls.LblValue = "( 评估 : " + areaValue1 + "mm²)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[4] * 1000 * 1000).ToString()) + "mm²)";
                             break;
                         case LengthUnit_e.M:
-                            string areaValue2 = ScientificNotation(doc_parameter[4].ToString());
-                            controls.LblValue = "( 评估 : " + areaValue2 + "m²)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation(doc_parameter[4].ToString()) + "m²)";
                             break;
                         case LengthUnit_e.CM:
-                            string areaValue3 = ScientificNotation((doc_parameter[4] * 10000).ToString());
-                            controls.LblValue = "( 评估 : " + areaValue3 + "cm²)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[4] * 10000).ToString()) + "cm²)";
                             break;
                         case LengthUnit_e.IC:
                             // This converts m² to in²: 0.01 m² gives about 15.5 in².
-                            string areaValue4 = ScientificNotation((doc_parameter[4] * 1550.0031).ToString());
-                            controls.LblValue = "( 评估 : " + areaValue4 + "in²)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[4] * 1550.0031).ToString()) + "in²)";
                             break;
                         case LengthUnit_e.MR:
-                            string areaValue5 = ScientificNotation((doc_parameter[4] * 1000 * 1000 * 1000 * 1000).ToString());
-                            controls.LblValue = "( 评估 : " + areaValue5 + "μm²)";
+                            controls.LblValue = "( 评估 : " + ScientificNotation((doc_parameter[4] * 1000 * 1000 * 1000 * 1000).ToString()) + "μm²)";
                             break;
                     }
                     break;
@@ -515,8 +501,7 @@ namespace PropertyCardV2
                 if (_doc2.GetType() == (int)swDocumentTypes_e.swDocPART)
                 {
                     IPartDoc swPart = (IPartDoc)_doc2;
-                    double[] boundingbox = new double[6];
-                    boundingbox = swPart.GetPartBox(true);
+                    double[] boundingbox = swPart.GetPartBox(true);
                     // GetPartBox returns two corners in metres. Each side is turned into
                     // millimetres, made positive, then 0.4 is added and the result rounded, so any
                     // fraction of 0.1 mm or more rounds up. For example, 12.1 becomes 12.5 and
@@ -530,8 +515,7 @@ namespace PropertyCardV2
                 else if (_doc2.GetType() == (int)swDocumentTypes_e.swDocASSEMBLY)
                 {
                     AssemblyDoc swAssembly = (AssemblyDoc)_doc2;
-                    double[] boundingbox = new double[6];
-                    boundingbox = swAssembly.GetBox(1);
+                    double[] boundingbox = swAssembly.GetBox(1);
                     // The same millimetre rounding as for parts is applied here to the assembly
                     // box from GetBox.
                     controls.ShowValue = (Math.Round(Math.Abs((boundingbox[0] - boundingbox[3]) * 1000) + 0.4, 0, MidpointRounding.AwayFromZero)).ToString() + "×"
@@ -561,7 +545,6 @@ namespace PropertyCardV2
                 _coordinator.MsgErrorBoxAsync(this, "读取详细配置信息失败");
                 return;
             }
-            List<string> enumprops = new List<string>();
             CustomPropertyManager customPropMgr = default;
             CustomPropertyManager configPropMgr = default;
             double[] doc_parameter = default;
@@ -962,7 +945,7 @@ namespace PropertyCardV2
                     }
                     if (item.IsCfg)
                     {
-                        if ((_doc2.GetType() != (int)swDocumentTypes_e.swDocDRAWING))
+                        if (_doc2.GetType() != (int)swDocumentTypes_e.swDocDRAWING)
                         {
                             if (item.TypeID > (int)TypeID_Value.日期)
                             {
@@ -1404,7 +1387,6 @@ namespace PropertyCardV2
             {
                 return new DelegateManager((obj) =>
                 {
-                    Smart3dDialogCoordinator _coordinator = Smart3dDialogCoordinator.Instance;
                     _coordinator.ShowAboutUsAsync(this);
                 });
             }

@@ -76,7 +76,7 @@ namespace PropertyCardV2
                 newdirs = newdirs.Trim(';');
                 // The material-database setting is rewritten without folders that no longer exist,
                 // so later loads see only valid paths.
-                bool flag = _swApp.SetUserPreferenceStringValue((int)swUserPreferenceStringValue_e.swMaterialPropertyDatabase, newdirs);
+                _swApp.SetUserPreferenceStringValue((int)swUserPreferenceStringValue_e.swMaterialPropertyDatabase, newdirs);
             }
             return rt_sldmats;
         }
@@ -290,7 +290,7 @@ namespace PropertyCardV2
                         if (!(s + ";").Contains(Path.GetDirectoryName(selfiles[0]) + ";"))
                         {
                             string mats = s + ";" + Path.GetDirectoryName(selfiles[0]);
-                            bool flag = _swApp.SetUserPreferenceStringValue((int)swUserPreferenceStringValue_e.swMaterialPropertyDatabase, mats);
+                            _swApp.SetUserPreferenceStringValue((int)swUserPreferenceStringValue_e.swMaterialPropertyDatabase, mats);
                             // The tree is rebuilt only when the setting changed; a file picked
                             // from a folder that is already registered is not reloaded here.
                             LoadTree();
@@ -360,7 +360,7 @@ namespace PropertyCardV2
                             // "D:\mat" does not also cut into "D:\mat2"; TrimEnd drops the
                             // trailing separator.
                             string newpath = (s + ";").Replace(Path.GetDirectoryName(tree.Path) + ";", "").TrimEnd(';');
-                            bool flag = _swApp.SetUserPreferenceStringValue((int)swUserPreferenceStringValue_e.swMaterialPropertyDatabase, newpath);
+                            _swApp.SetUserPreferenceStringValue((int)swUserPreferenceStringValue_e.swMaterialPropertyDatabase, newpath);
                         }
                         FileSystem.DeleteFile(tree.Path, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
                         XDocument xdoc = XDocument.Load(_xmlpath2);
