@@ -85,8 +85,8 @@ namespace PropertyCardV2
                     IsCustom = bool.Parse(dr[3].ToString()),
                     IsCfg = bool.Parse(dr[4].ToString()),
                     TID = int.Parse(dr[5].ToString()),
-                    DefaultValue = int.Parse(dr[5].ToString()) == 2 ? "$材料" : int.Parse(dr[5].ToString()) == 4 ? "$当天日期" : int.Parse(dr[5].ToString()) == 5 ? "@质量" : int.Parse(dr[5].ToString()) == 6 ? "@密度" : int.Parse(dr[5].ToString()) == 7 ? "@体积" : int.Parse(dr[5].ToString()) == 8 ? "@表面积" : int.Parse(dr[5].ToString()) == 9 ? "不可编辑" : dr[6].ToString(),
-                    ValueEnum = (int.Parse(dr[5].ToString()) >= 4 && int.Parse(dr[5].ToString()) <= 9) ? "$不支持预定义值" : dr[7].ToString(),
+                    DefaultValue = int.Parse(dr[5].ToString()) == (int)TypeID_Value.材料 ? "$材料" : int.Parse(dr[5].ToString()) == (int)TypeID_Value.日期 ? "$当天日期" : int.Parse(dr[5].ToString()) == (int)TypeID_Value.质量 ? "@质量" : int.Parse(dr[5].ToString()) == (int)TypeID_Value.密度 ? "@密度" : int.Parse(dr[5].ToString()) == (int)TypeID_Value.体积 ? "@体积" : int.Parse(dr[5].ToString()) == (int)TypeID_Value.表面积 ? "@表面积" : int.Parse(dr[5].ToString()) == (int)TypeID_Value.包络尺寸 ? "不可编辑" : dr[6].ToString(),
+                    ValueEnum = (int.Parse(dr[5].ToString()) >= (int)TypeID_Value.日期 && int.Parse(dr[5].ToString()) <= (int)TypeID_Value.包络尺寸) ? "$不支持预定义值" : dr[7].ToString(),
                     OrderID = int.Parse(dr[8].ToString())
                 });
             }
@@ -177,7 +177,7 @@ namespace PropertyCardV2
                     string sql = string.Empty;
                     // For TID 2 and 4 to 9 the grid shows placeholder text, so DefaultValue and
                     // ValueEnum are left unchanged and the placeholders are never written back.
-                    if ((info.TID >= 4 && info.TID <= 9) || info.TID == 2)
+                    if ((info.TID >= (int)TypeID_Value.日期 && info.TID <= (int)TypeID_Value.包络尺寸) || info.TID == (int)TypeID_Value.材料)
                     {
                         sql = string.Format("update PROPINFO set PName='{0}',IsCustom={1},IsCfg={2} where PID={3}", Escape(info.PName), info.IsCustom ? 1 : 0, info.IsCfg ? 1 : 0, info.PID);
                     }
@@ -219,7 +219,7 @@ namespace PropertyCardV2
                         PName = "新属性" + orderID,
                         IsCustom = true,
                         IsCfg = false,
-                        TID = 1,
+                        TID = (int)TypeID_Value.文本,
                         DefaultValue = string.Empty,
                         ValueEnum = string.Empty,
                         OrderID = orderID
@@ -252,7 +252,7 @@ namespace PropertyCardV2
                     Propinfo pInfo = obj as Propinfo;
 
                     // Only TID 1 rows can be deleted.
-                    if (pInfo.TID > 1) { _coordinator.MsgWarnBoxAsync(this, "特殊属性不支持删除，无需使用请取消勾选"); return; }
+                    if (pInfo.TID > (int)TypeID_Value.文本) { _coordinator.MsgWarnBoxAsync(this, "特殊属性不支持删除，无需使用请取消勾选"); return; }
 
                     string del = "delete from PROPINFO where PID=" + pInfo.PID;
                     // Later properties of the same template shift down by one, keeping OrderID
@@ -336,9 +336,9 @@ namespace PropertyCardV2
 
                     // Only TID 1 and 10 open the predefined-value editor; TID 2 has its values
                     // managed elsewhere.
-                    if (propinfo.TID >= 2 && propinfo.TID != 10)
+                    if (propinfo.TID >= (int)TypeID_Value.材料 && propinfo.TID != (int)TypeID_Value.零件号)
                     {
-                        _coordinator.MsgBoxAsync(this, string.Format((propinfo.TID == 2 ? "{0}属性的预定义值会自动添加使用过的材料,请于材料库界面中常用材料中管理" : "{0}属性不支持预定义值"), propinfo.PName));
+                        _coordinator.MsgBoxAsync(this, string.Format((propinfo.TID == (int)TypeID_Value.材料 ? "{0}属性的预定义值会自动添加使用过的材料,请于材料库界面中常用材料中管理" : "{0}属性不支持预定义值"), propinfo.PName));
                         return;
                     }
 
