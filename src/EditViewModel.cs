@@ -106,7 +106,7 @@ namespace PropertyCardV2
            }
            
            string firstline_text = txt.GetLineText(firstline);
-           string up_text = isUp? txt.GetLineText(firstline - 1):txt.GetLineText(firstline+1);
+           string adjacent_text = isUp? txt.GetLineText(firstline - 1):txt.GetLineText(firstline+1);
            string temp;//当前行
             
             //字符串去除数字重新拼接
@@ -115,13 +115,13 @@ namespace PropertyCardV2
                // With numbering on, each line keeps its own number and takes the other line's
                // text, so the numbers stay in order after the swap; both lines must contain "、" or
                // IndexOf returns -1 and Substring throws.
-               temp = firstline_text.Substring(0,firstline_text.IndexOf("、")) + up_text.Remove(0, up_text.IndexOf("、"));
-               up_text = up_text.Substring(0, up_text.IndexOf("、")) + firstline_text.Remove(0, firstline_text.IndexOf("、"));
+               temp = firstline_text.Substring(0,firstline_text.IndexOf("、")) + adjacent_text.Remove(0, adjacent_text.IndexOf("、"));
+               adjacent_text = adjacent_text.Substring(0, adjacent_text.IndexOf("、")) + firstline_text.Remove(0, firstline_text.IndexOf("、"));
            }
            else
            {
-               temp = up_text;
-               up_text = firstline_text;
+               temp = adjacent_text;
+               adjacent_text = firstline_text;
            }
             //替换相邻两行  
            string[] _tempdata = Regex.Split(TxtValue, "\r\n", RegexOptions.IgnoreCase);
@@ -129,11 +129,11 @@ namespace PropertyCardV2
            {
                // Lines are written back by index, so TxtValue must split into the same lines the
                // TextBox shows; wrapped or differently broken text would shift the indexes.
-               _tempdata[firstline - 1] = up_text.TrimEnd();
+               _tempdata[firstline - 1] = adjacent_text.TrimEnd();
            }
            else
            {
-               _tempdata[firstline + 1] = up_text.TrimEnd();
+               _tempdata[firstline + 1] = adjacent_text.TrimEnd();
            }
            _tempdata[firstline] = temp.TrimEnd();
             //合并数组

@@ -25,7 +25,7 @@ namespace PropertyCardV2
 
         private Smart3dDialogCoordinator _coordinator = Smart3dDialogCoordinator.Instance;
 
-        private string _xmlpath2 = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\迈迪材质\usedmat.xml";
+        private string _usedmat_path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\迈迪材质\usedmat.xml";
 
         private string _sldmat_path = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + @"迈迪材质\迈迪材质V6.sldmat";
         
@@ -37,7 +37,7 @@ namespace PropertyCardV2
             // This runs only on first use with SolidWorks linked: the recent-materials file is
             // missing but the shipped material library exists. It seeds the file and adds the
             // library folder to the material database search paths once.
-            if (_swApp != null && !File.Exists(_xmlpath2) && File.Exists(_sldmat_path))
+            if (_swApp != null && !File.Exists(_usedmat_path) && File.Exists(_sldmat_path))
             {
                 this.CreateXml();
                 string paths = _swApp.GetUserPreferenceStringValue(FileLocationsMaterialDatabases);
@@ -175,11 +175,11 @@ namespace PropertyCardV2
                 root.Add(node);
             }
 
-            if (!Directory.Exists(Path.GetDirectoryName(_xmlpath2)))
+            if (!Directory.Exists(Path.GetDirectoryName(_usedmat_path)))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(_xmlpath2));
+                Directory.CreateDirectory(Path.GetDirectoryName(_usedmat_path));
             }
-            xDoc.Save(_xmlpath2);
+            xDoc.Save(_usedmat_path);
         }
 
         /// <summary>
@@ -278,8 +278,8 @@ namespace PropertyCardV2
             }
         }
 
-        private WeightUnit_e _weighunit;
-        public WeightUnit_e WeighUnit { get { return _weighunit; } set { _weighunit = value; } }
+        private WeightUnit_e _weightunit;
+        public WeightUnit_e WeightUnit { get { return _weightunit; } set { _weightunit = value; } }
         private LengthUnit_e _lengthunit;
         public LengthUnit_e LengthUnit { get { return _lengthunit; } set { _lengthunit = value; } }
 
@@ -289,7 +289,7 @@ namespace PropertyCardV2
         private void GetDocParameter(ControlsCollection controls, double[] doc_parameter)
         {
             //获取单位
-            WeighUnit = (WeightUnit_e)_doc2.Extension.GetUserPreferenceInteger(UnitsMassPropMass, (int)swUserPreferenceOption_e.swDetailingNoOptionSpecified);
+            WeightUnit = (WeightUnit_e)_doc2.Extension.GetUserPreferenceInteger(UnitsMassPropMass, (int)swUserPreferenceOption_e.swDetailingNoOptionSpecified);
             LengthUnit = (LengthUnit_e)_doc2.Extension.GetUserPreferenceInteger(UnitSystem, (int)swUserPreferenceOption_e.swDetailingNoOptionSpecified);
             switch (controls.TypeID)
             {
@@ -306,7 +306,7 @@ namespace PropertyCardV2
                     {
                         controls.BgColor = "#fff7c8";
                     }
-                    switch (WeighUnit)
+                    switch (WeightUnit)
                     {
                         case WeightUnit_e.MG:
                             // GetMassProperties gives mass in kg at index 5, volume in m³ at index
@@ -339,7 +339,7 @@ namespace PropertyCardV2
                     {
                         controls.BgColor = "#fff7c8";
                     }
-                    if (WeighUnit == WeightUnit_e.KG)
+                    if (WeightUnit == WeightUnit_e.KG)
                     {
                         symbol = "kg/m³";
                     }
@@ -894,7 +894,7 @@ namespace PropertyCardV2
                     // names stay unique.
                     if (item.TypeID == (int)TypeID_Value.材料 && !string.IsNullOrEmpty(_classification) && !string.IsNullOrEmpty(_nodePath) && !string.IsNullOrEmpty(SelectedNode))
                     {
-                        XDocument xDoc = XDocument.Load(_xmlpath2);
+                        XDocument xDoc = XDocument.Load(_usedmat_path);
                         IEnumerable<XElement> elements = xDoc.Descendants("node").Where(x => x.Attribute("name").Value.Equals(SelectedNode));
                         elements.Remove();
                         XElement root = xDoc.Element("root");
@@ -904,7 +904,7 @@ namespace PropertyCardV2
                         node.SetAttributeValue("density", MaterialTreeViewModel._selNode.Density);
                         node.SetAttributeValue("name", SelectedNode);
                         root.AddFirst(node);
-                        xDoc.Save(_xmlpath2);
+                        xDoc.Save(_usedmat_path);
                     }
                     if (item.IsCustom)
                     {
@@ -1311,19 +1311,19 @@ namespace PropertyCardV2
                     // turns the other off, so both may end up off.
                     if (tag.Equals("IsReadCust") || tag.Equals("IsReadCfg"))
                     {
-                        bool[] switchs = new[] { IsReadCust.Equals("Visible"), IsReadCfg.Equals("Visible") };
+                        bool[] switches = new[] { IsReadCust.Equals("Visible"), IsReadCfg.Equals("Visible") };
                         if (tag.Equals("IsReadCust"))
                         {
-                            switchs[0] = switchs[0] ? false : true;
-                            switchs[1] = false;
+                            switches[0] = !switches[0];
+                            switches[1] = false;
                         }
                         else
                         {
-                            switchs[1] = switchs[1] ? false : true;
-                            switchs[0] = false;
+                            switches[1] = !switches[1];
+                            switches[0] = false;
                         }
-                        Properties.Settings.Default["IsReadCust"] = IsReadCust = switchs[0] ? "Visible" : "Collapsed";
-                        Properties.Settings.Default["IsReadCfg"] = IsReadCfg = switchs[1] ? "Visible" : "Collapsed";
+                        Properties.Settings.Default["IsReadCust"] = IsReadCust = switches[0] ? "Visible" : "Collapsed";
+                        Properties.Settings.Default["IsReadCfg"] = IsReadCfg = switches[1] ? "Visible" : "Collapsed";
                     }
                     else
                     {

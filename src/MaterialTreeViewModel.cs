@@ -22,7 +22,7 @@ namespace PropertyCardV2
         Smart3dDialogCoordinator _coordinator = Smart3dDialogCoordinator.Instance;
         public static TreeSource _selNode = new TreeSource();
         #region -- 控制字段、属性--
-        string _xmlpath2 = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\迈迪材质\" + "usedmat.xml";
+        string _usedmat_path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\迈迪材质\" + "usedmat.xml";
         ObservableCollection<TreeSource> _cmbMaterial = new ObservableCollection<TreeSource>();
         public ObservableCollection<TreeSource> CmbMaterial
         {
@@ -108,7 +108,7 @@ namespace PropertyCardV2
         {
             // Every node element must carry name, density, path and classification attributes, or
             // reading .Value throws.
-            XDocument doc = XDocument.Load(_xmlpath2);
+            XDocument doc = XDocument.Load(_usedmat_path);
             var selnodes = from x in doc.Descendants("node")
                            select new
                            {
@@ -149,7 +149,7 @@ namespace PropertyCardV2
                 // Removes only records whose path is one of the missing files; the file is saved
                 // only when something changed.
                 delete_nodes.Remove();
-                doc.Save(_xmlpath2);
+                doc.Save(_usedmat_path);
             }
 
         }
@@ -331,9 +331,9 @@ namespace PropertyCardV2
                         }
                         else
                         {
-                            XDocument xdoc_first = XDocument.Load(_xmlpath2);
-                            DeleteNode(xdoc_first, "node", "name", tree.Name);
-                            xdoc_first.Save(_xmlpath2);
+                            XDocument xdoc_usedmat = XDocument.Load(_usedmat_path);
+                            DeleteNode(xdoc_usedmat, "node", "name", tree.Name);
+                            xdoc_usedmat.Save(_usedmat_path);
                             CmbMaterial[0].Children.Remove(tree);
                             ClearSelection();
                             return;
@@ -363,15 +363,15 @@ namespace PropertyCardV2
                             _swApp.SetUserPreferenceStringValue((int)swUserPreferenceStringValue_e.swMaterialPropertyDatabase, newpath);
                         }
                         FileSystem.DeleteFile(tree.Path, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin);
-                        XDocument xdoc = XDocument.Load(_xmlpath2);
+                        XDocument xdoc = XDocument.Load(_usedmat_path);
                         DeleteNode(xdoc, "node", "path", tree.Path);
-                        xdoc.Save(_xmlpath2);
+                        xdoc.Save(_usedmat_path);
                         CmbMaterial.Remove(tree);
                         // Favourites whose path points at the deleted library are counted first,
                         // then removed one at a time, because removing inside an enumeration of
                         // the same collection would throw.
-                        int total_index = CmbMaterial[0].Children.Where(x => x.Path.Equals(tree.Path)).Count();
-                        for (int i = 0; i < total_index; i++)
+                        int total_count = CmbMaterial[0].Children.Where(x => x.Path.Equals(tree.Path)).Count();
+                        for (int i = 0; i < total_count; i++)
                             CmbMaterial[0].Children.Remove(CmbMaterial[0].Children.Where(x => x.Path.Equals(tree.Path)).First());
                         if (!string.IsNullOrEmpty(_selNode.Path))
                         {
@@ -382,11 +382,11 @@ namespace PropertyCardV2
                     else//叶子节点
                     {
                         XDocument xdoc_material = XDocument.Load(tree.Path);
-                        XDocument xdoc_first = XDocument.Load(_xmlpath2);
+                        XDocument xdoc_usedmat = XDocument.Load(_usedmat_path);
                         if (tree.Leaf)
                         {
                             DeleteNode(xdoc_material, "material", "name", tree.Name);
-                            xdoc_first.Descendants("node").Where(x => x.Attribute("name").Value.Equals(tree.Name) && x.Attribute("path").Value.Equals(tree.Path)).Remove();
+                            xdoc_usedmat.Descendants("node").Where(x => x.Attribute("name").Value.Equals(tree.Name) && x.Attribute("path").Value.Equals(tree.Path)).Remove();
                             // Finds the library node by file path, then the category that holds
                             // this leaf; SingleOrDefault throws if two library nodes share a path
                             // and gives null if none is found.
@@ -401,7 +401,7 @@ namespace PropertyCardV2
                         else
                         {
                             DeleteNode(xdoc_material, "classification", "name", tree.Name);
-                            var delete_nodes = from x in xdoc_first.Descendants("node")
+                            var delete_nodes = from x in xdoc_usedmat.Descendants("node")
                                                where x.Attribute("path").Value.Equals(tree.Path) && x.Attribute("classification").Value.Equals(tree.Name)
                                                select x;
                             delete_nodes.Remove();
@@ -409,8 +409,8 @@ namespace PropertyCardV2
                                 SingleOrDefault().Children.Remove(tree);
                             // Removes favourites belonging to the deleted category in the same
                             // library, counted first for the same reason as the library case.
-                            int total_index = CmbMaterial[0].Children.Where(x => x.Path.Equals(tree.Path) && x.Classification.Equals(tree.Name)).Count();
-                            for (int i = 0; i < total_index; i++)
+                            int total_count = CmbMaterial[0].Children.Where(x => x.Path.Equals(tree.Path) && x.Classification.Equals(tree.Name)).Count();
+                            for (int i = 0; i < total_count; i++)
                                 CmbMaterial[0].Children.Remove(CmbMaterial[0].Children.Where(x => x.Path.Equals(tree.Path)&&x.Classification.Equals(tree.Name)).First());
                             if (!string.IsNullOrEmpty(_selNode.Name))
                             {
@@ -423,7 +423,7 @@ namespace PropertyCardV2
                         // Both files are saved only after both edits succeed, so the library and
                         // the favourites file stay in step for a leaf or a category.
                         xdoc_material.Save(tree.Path);
-                        xdoc_first.Save(_xmlpath2);
+                        xdoc_usedmat.Save(_usedmat_path);
                     }
                 });
             }
